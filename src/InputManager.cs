@@ -2,7 +2,7 @@ using System;
 
 namespace ZenreNix.ZigZag
 {
-    public class InputManager : DesignPatterns.SingletonMonobehaviour<InputManager>
+    public class InputManager : Valratra.DesignPatterns.SingletonMonobehaviour<InputManager>
     {
         /// <summary>
         /// Initialised with an empty handler so raising the event never needs a null check, even

@@ -35,12 +35,14 @@ namespace ZenreNix.ZigZag
         {
             DeactivateControls();
 
+            _continueButton.OnClick += OnContinueButtonClick;
             _goToMainMenuButton.OnClick += OnGoToMainMenuButtonClick;
             _rewardButton.OnClick += RewardButtonClick;
         }
 
         protected override void DeactivateControls()
         {
+            _continueButton.OnClick -= OnContinueButtonClick;
             _goToMainMenuButton.OnClick -= OnGoToMainMenuButtonClick;
             _rewardButton.OnClick -= RewardButtonClick;
         }
@@ -83,6 +85,14 @@ namespace ZenreNix.ZigZag
                 _rewardButton.gameObject.SetActive(true);
                 UpdateRewardGemText();
             }
+        }
+
+        private void OnContinueButtonClick()
+        {
+            GameManager.Instance.ContinueGame();
+            GameCanvas.Instance.PanelGame.Open();
+            AudioController.Instance.PlayButtonSound();
+            Close();
         }
 
         private void OnGoToMainMenuButtonClick()
