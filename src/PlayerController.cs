@@ -75,12 +75,11 @@ namespace ZenreNix.ZigZag
             }
 
             var direction = MovingForward ? new Vector3(1, 0, 0) : new Vector3(0, 0, 1);
-            transform.localPosition += direction * (_speed * Time.deltaTime);
-            var position = transform.localPosition;
-            if (Mathf.RoundToInt(position.x) != _cellX || Mathf.RoundToInt(position.z) != _cellZ)
+            var cellX = _cellX;
+            var cellZ = _cellZ;
+            MoveTo(transform.localPosition + direction * (_speed * Time.deltaTime));
+            if (_cellX != cellX || _cellZ != cellZ)
             {
-                _cellX = Mathf.RoundToInt(position.x);
-                _cellZ = Mathf.RoundToInt(position.z);
                 EnterCell();
             }
         }
