@@ -13,7 +13,7 @@ public class AnimationManager : MonoBehaviour
     /// <summary>
     /// Hashed once. It must match the Animator's bool parameter name exactly.
     /// </summary>
-    private int _isRunning = Animator.StringToHash("isRunning");
+    private int _isRunningHash = Animator.StringToHash("isRunning");
 
     private void Awake()
     {
@@ -38,18 +38,18 @@ public class AnimationManager : MonoBehaviour
 
     private void OnStartGame()
     {
-        _animator.SetBool(_isRunning, true);
+        _animator.SetBool(_isRunningHash, true);
     }
 
     private void OnEndGame()
     {
-        _animator.SetBool(_isRunning, false);
+        _animator.SetBool(_isRunningHash, false);
         _shadow.SetActive(false);
     }
 
     private void OnContinueGame()
     {
-        _animator.SetBool(_isRunning, true);
+        _animator.SetBool(_isRunningHash, true);
         // Restores the shadow that ending the round hid.
         _shadow.SetActive(true);
     }
