@@ -202,8 +202,8 @@ namespace ZenreNix.ZigZag
         /// </summary>
         private void CropPath()
         {
-            var actualElements = transform.GetComponentsInChildren<PathElement>();
-            foreach (var pe in actualElements)
+            var pathElements = transform.GetComponentsInChildren<PathElement>();
+            foreach (var pe in pathElements)
             {
                 if (!pe.IsActive)
                 {
