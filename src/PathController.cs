@@ -125,7 +125,7 @@ namespace ZenreNix.ZigZag
             {
                 var tree = Instantiate(_treePrefab);
                 tree.transform.SetParent(transform);
-                tree.gameObject.SetActive(false);
+                tree.SetActive(false);
                 _treesPool.Add(tree);
             }
         }
@@ -208,7 +208,7 @@ namespace ZenreNix.ZigZag
             // active.
             tree.SetActive(false);
             tree.SetActive(true);
-            tree.transform.localEulerAngles = _rotationsList[Random.Range(0, 4)];
+            tree.transform.localEulerAngles = _rotationsList[Random.Range(0, _rotationsList.Count)];
 
             tree.transform.SetParent(transform);
             Vector3 pos = _pathCurrentPosition;
